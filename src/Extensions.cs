@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public static class Extensions
+{
+	/// <summary>
+	/// Frustum test of the collider's world bounds. Occlusion by other geometry is ignored.
+	/// </summary>
+	public static bool IsVisibleFrom(this Collider renderer, Camera camera)
+	{
+		Plane[] planes = GeometryUtility.CalculateFrustumPlanes(camera);
+		bool ret = GeometryUtility.TestPlanesAABB(planes, renderer.bounds);
+		return ret;
+	}
+}
