@@ -16,7 +16,7 @@ public class ShadowMove : MonoBehaviour {
 
     public PathGraph pathFinder;
 
-    GameMaster game;
+    GameBehavior game;
 
     private Vector3 lastPlayerKnownPosition;
 
@@ -177,7 +177,9 @@ public class ShadowMove : MonoBehaviour {
             if (path[0] != null)
             {
                 yield return StartCoroutine(MoveToWaypoint(path[0]));
-                path.RemoveAt(0);
+                // cleanPath empties the path when the waypoint being walked to was removed.
+                if (path.Count > 0)
+                    path.RemoveAt(0);
             }
             else
             {
