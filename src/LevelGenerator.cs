@@ -68,6 +68,11 @@ public class LevelGenerator : MonoBehaviour
                 grid.remove(room);
             }
             yield return StartCoroutine(grid.AddRoomRandom(prefab, (value) => { room = value; }));
+            // A room that fits nowhere is not added.
+            if (room == null)
+            {
+                yield break;
+            }
             yield return StartCoroutine(linkToLevel(room));
             if (room.GetComponent<Room>().corridors.Count > 0)
             {

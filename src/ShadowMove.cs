@@ -33,7 +33,7 @@ public class ShadowMove : MonoBehaviour {
 
         // The projector draws on every layer except "Shadow", so the creature does not shade
         // itself.
-        projector.ignoreLayers = ~(1 << LayerMask.NameToLayer("Shadow"));
+        projector.ignoreLayers = 1 << LayerMask.NameToLayer("Shadow");
 
         pathFinder = new PathGraph();
     }

@@ -23,6 +23,9 @@ public class SnapZone : MonoBehaviour
             linked.empty = true;
         }
 
+        //the zone we snap to may be snapped to a third one, which must be freed too
+        to.detach();
+
         //snap the point to the other one
         superposeWith(to);
 
@@ -45,6 +48,7 @@ public class SnapZone : MonoBehaviour
         // The zone must have a grandparent. Moving that grandparent under the zone lets the whole
         // piece follow the zone.
         Transform pParent = transform.parent.parent;
+        Transform ppParent = pParent.parent;
 
         //we are going to move the parent object, so we need to disconnect all
         transform.parent = null;
@@ -56,7 +60,7 @@ public class SnapZone : MonoBehaviour
         transform.rotation = Quaternion.LookRotation(-with.transform.forward, with.transform.up);
 
         //and go back to normal
-        pParent.parent = null;
+        pParent.parent = ppParent;
         transform.parent = parent.transform;
     }
 
@@ -64,6 +68,7 @@ public class SnapZone : MonoBehaviour
     {
         Transform parent = transform.parent;
         Transform pParent = transform.parent.parent;
+        Transform ppParent = pParent.parent;
 
         //we are going to move the parent object, so we need to disconnect all
         transform.parent = null;
@@ -73,7 +78,7 @@ public class SnapZone : MonoBehaviour
         transform.position = pos;
 
         //and go back to normal
-        pParent.parent = null;
+        pParent.parent = ppParent;
         transform.parent = parent.transform;
     }
 
@@ -81,6 +86,7 @@ public class SnapZone : MonoBehaviour
     {
         Transform parent = transform.parent;
         Transform pParent = transform.parent.parent;
+        Transform ppParent = pParent.parent;
 
         //we are going to move the parent object, so we need to disconnect all
         transform.parent = null;
@@ -90,7 +96,7 @@ public class SnapZone : MonoBehaviour
         transform.forward = forw;
 
         //and go back to normal
-        pParent.parent = null;
+        pParent.parent = ppParent;
         transform.parent = parent.transform;
     }
 

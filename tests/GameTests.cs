@@ -94,6 +94,14 @@ public class GameTests
         Assert.All(new[] { first, added }, r => Assert.NotEqual(r.meshes.Values.First().name, r.GetComponentInChildren<MeshFilter>().sharedMesh.name));
         Assert.Equal(added.gameObject, c.modules[0].GetComponent<RoomHole>().roomToIgnore);
         Assert.Equal(first.gameObject, c.modules.Last().GetComponent<RoomHole>().roomToIgnore);
+
+        // A room larger than the grid is given up.
+        GameObject huge = (GameObject)Resources.Load("Prefabs/Modules/Rooms/Ultimate");
+        huge.GetComponent<BoxCollider>().size = Vector3.one * 1000;
+        GameObject placed = huge;
+        generator.StartCoroutine(grid.AddRoomRandom(huge, g => placed = g));
+        Assert.True(RunUntil(() => placed == null, 10));
+        Assert.Single(Pieces(ModuleType.Room));
     }
 
     /// <summary>
@@ -161,6 +169,7 @@ public class GameTests
         Assert.True(RunUntil(() => shadow.gameObject.activeSelf && shadow.transform.position != parked, 100));
         float farthest = UnityEngine.Object.FindObjectsOfType<WayPoint>().Max(w => Vector3.Distance(w.transform.position, Player.position));
         Assert.Equal(farthest, Vector3.Distance(shadow.transform.position, Player.position), 3);
+        Assert.Equal(1 << LayerMask.NameToLayer("Shadow"), shadow.transform.FindChild("Dithered Shadow Projector").GetComponent<Projector>().ignoreLayers);
 
         List<WayPoint> reached = new List<WayPoint>();
         Assert.True(RunUntil(() =>
@@ -263,7 +272,7 @@ public class GameTests
     }
 
     [Fact]
-    public void SnapZoneMovesItsPieceFaceToFaceAndSnappingAgainFreesTheOldPartner()
+    public void SnapZoneMovesItsPieceFaceToFaceAndSnappingAgainFreesTheOldPartners()
     {
         SnapZone a = Zone(Vector3.zero, Vector3.right), b = Zone(new Vector3(10, 0, 0), Vector3.forward), c = Zone(new Vector3(0, 0, -10), -Vector3.right);
         Transform piece = a.transform.parent.parent;
@@ -275,8 +284,10 @@ public class GameTests
 
         a.snapTo(c);
         Assert.True(b.empty && b.linked == null && a.linked == c);
-        a.detach();
-        Assert.True(a.empty && c.empty && a.linked == null && c.linked == null);
+        b.snapTo(c);
+        Assert.True(a.empty && a.linked == null && c.linked == b);
+        b.detach();
+        Assert.True(b.empty && c.empty && b.linked == null && c.linked == null);
 
         a.setPosition(new Vector3(5, 5, 5));
         Assert.Equal(new Vector3(5, 5, 5) - a.transform.forward, piece.position);

@@ -267,7 +267,8 @@ namespace Alrato.Grid
             int numberOfFrames = 0;
 
             // Keeps trying until the room fits. After every 11 failed attempts it yields a frame
-            // with the unplaced room hidden, so the search does not stall the game.
+            // with the unplaced room hidden, so the search does not stall the game. After maxIt
+            // frames the room is dropped and the callback gets null.
             while (!InGrid(instance) || CollideWithGridContent(instance) != null)
             {
                 gridSizeDivider *= 0.9f;
@@ -290,6 +291,12 @@ namespace Alrato.Grid
                     instance.SetActive(true);
                     i = 0;
                     numberOfFrames++;
+                    if (numberOfFrames >= maxIt)
+                    {
+                        Destroy(instance);
+                        callback(null);
+                        yield break;
+                    }
                 }
             }
 
@@ -302,7 +309,7 @@ namespace Alrato.Grid
             // The callback runs before this coroutine finishes.
             callback(instance);
 
-            Debug.Log("ADD ROM TIM " + (DateTime.Now - t).Milliseconds);
+            Debug.Log("ADD ROM TIM " + (DateTime.Now - t).TotalMilliseconds);
         }
 
         /// <summary>
