@@ -5,10 +5,10 @@ public static class Extensions
 	/// <summary>
 	/// Frustum test of the collider's world bounds. Occlusion by other geometry is ignored.
 	/// </summary>
-	public static bool IsVisibleFrom(this Collider renderer, Camera camera)
+	public static bool IsVisibleFrom(this Collider collider, Camera camera)
 	{
 		Plane[] planes = GeometryUtility.CalculateFrustumPlanes(camera);
-		bool ret = GeometryUtility.TestPlanesAABB(planes, renderer.bounds);
+		bool ret = GeometryUtility.TestPlanesAABB(planes, collider.bounds);
 		return ret;
 	}
 }

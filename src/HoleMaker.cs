@@ -38,29 +38,29 @@ public class HoleMaker
     /// </summary>
     public static IEnumerator MakeHoleBetween(GameObject module, GameObject door, Action<GameObject> callback = null)
     {
-        Alrato.Grid.Cell corridor2 = LevelGenerator.Instance.grid.WorldPosToGridUnit(module.transform.position);
-        Alrato.Grid.Cell corridor1 = LevelGenerator.Instance.grid.WorldPosToGridUnit(door.transform.position);
-        GameObject subOjectHit = door.transform.parent.parent.GetComponentInChildren<Wall>().gameObject;
+        Alrato.Grid.Cell moduleCell = LevelGenerator.Instance.grid.WorldPosToGridUnit(module.transform.position);
+        Alrato.Grid.Cell doorCell = LevelGenerator.Instance.grid.WorldPosToGridUnit(door.transform.position);
+        GameObject wall = door.transform.parent.parent.GetComponentInChildren<Wall>().gameObject;
         GameObject cube = (GameObject)GameObject.Instantiate(hole);
         // Keeps 99% of the cell width so the side edges are not cut, uses 105% of the height so
         // the top opens fully, and uses half the depth.
-        cube.transform.localScale = Vector3.Scale(corridor1.bounds.size, new Vector3(0.99f, 1.05f, 0.5f));
+        cube.transform.localScale = Vector3.Scale(doorCell.bounds.size, new Vector3(0.99f, 1.05f, 0.5f));
         // Points from the door cell toward the module cell, so the hole's depth runs through the
         // wall.
-        cube.transform.forward = corridor2.bounds.center - corridor1.bounds.center;
+        cube.transform.forward = moduleCell.bounds.center - doorCell.bounds.center;
         // A factor of 0 places the hole exactly at the door cell centre.
-        cube.transform.position = Vector3.Lerp(corridor1.bounds.center, corridor2.bounds.center, 0);
+        cube.transform.position = Vector3.Lerp(doorCell.bounds.center, moduleCell.bounds.center, 0);
         // Lowered by 0.2 so the bottom edge reaches below the floor line.
         cube.transform.position = new Vector3(cube.transform.position.x, cube.transform.position.y - 0.2f, cube.transform.position.z);
 
         // The cut faces take the wall's material.
-        cube.transform.GetChild(0).renderer.material = subOjectHit.renderer.material;
+        cube.transform.GetChild(0).renderer.material = wall.renderer.material;
 
         // Boolean subtraction of the hole's child mesh from the wall mesh, run at once.
-        BooleanRT b = subOjectHit.AddComponent<BooleanRT>();
+        BooleanRT b = wall.AddComponent<BooleanRT>();
         b.obj2 = cube.transform.GetChild(0);
         b.type = BooleanRTLib.BooleanType.Subtraction;
-        b.obj1 = subOjectHit.transform;
+        b.obj1 = wall.transform;
         b.smoothTransition = true;
         b.ExecuteNow();
         

@@ -11,8 +11,8 @@ public class Room : Element
     protected override void Init()
     {
         base.Init();
-        MeshFilter[] tmp_meshes = transform.GetComponentInChildren<Wall>().gameObject.GetComponentsInChildren<MeshFilter>();
-        foreach (MeshFilter meshfilter_instance in tmp_meshes)
+        MeshFilter[] wallFilters = transform.GetComponentInChildren<Wall>().gameObject.GetComponentsInChildren<MeshFilter>();
+        foreach (MeshFilter meshfilter_instance in wallFilters)
         {
             meshes.Add(meshfilter_instance, (Mesh)Instantiate(meshfilter_instance.sharedMesh));
         }

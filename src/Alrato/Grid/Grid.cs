@@ -319,10 +319,9 @@ namespace Alrato.Grid
         public IEnumerator AddRoomAt(GameObject obj, Vector3 pos, float yRot, Action<GameObject> callback)
         {
             GameObject instance = Instantiate(obj) as GameObject;
-            Vector3 randomPos = WorldPosToGridPos(pos);
-            float randomRot = yRot;
-            instance.transform.position = GridPosToWorldPos(randomPos);
-            instance.transform.rotation = Quaternion.Euler(new Vector3(0, randomRot, 0));
+            Vector3 gridPos = WorldPosToGridPos(pos);
+            instance.transform.position = GridPosToWorldPos(gridPos);
+            instance.transform.rotation = Quaternion.Euler(new Vector3(0, yRot, 0));
             gameObjects[instance.GetComponent<Room>().moduleType].Add(instance);
 
             postAdd(instance);
@@ -414,10 +413,10 @@ namespace Alrato.Grid
             return ret;
         }
 
-        private Bounds getContainerBounds(GameObject countainer)
+        private Bounds getContainerBounds(GameObject container)
         {
             Bounds ret = new Bounds();
-            Collider[] colliders = getColliders(countainer);
+            Collider[] colliders = getColliders(container);
 
             foreach (Collider col in colliders)
             {
