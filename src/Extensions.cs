@@ -8,7 +8,6 @@ public static class Extensions
 	public static bool IsVisibleFrom(this Collider collider, Camera camera)
 	{
 		Plane[] planes = GeometryUtility.CalculateFrustumPlanes(camera);
-		bool ret = GeometryUtility.TestPlanesAABB(planes, collider.bounds);
-		return ret;
+		return GeometryUtility.TestPlanesAABB(planes, collider.bounds);
 	}
 }

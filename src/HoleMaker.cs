@@ -27,7 +27,7 @@ public class HoleMaker
         if (!c.toHasHole)
         {
             // The last module is paired with the to door.
-            yield return LevelGenerator.Instance.StartCoroutine(MakeHoleBetween(c.modules[c.modules.Count - 1].gameObject, c.to.gameObject, delegate(GameObject value) { value.transform.parent = c.gameObject.transform; }));
+            yield return LevelGenerator.Instance.StartCoroutine(MakeHoleBetween(c.modules[c.modules.Count - 1], c.to.gameObject, delegate(GameObject value) { value.transform.parent = c.gameObject.transform; }));
             c.toHasHole = true;
 		} 
 	}

@@ -75,8 +75,7 @@ public class ModuleManager : MonoBehaviour
     {
         String key = Enum.GetName(typeof(CorridorStyle), style)
                         + Enum.GetName(typeof(CorridorType), type);
-        GameObject g = pool[key];
-        return g;
+        return pool[key];
     }
 
     public GameObject getRandomRoom()
@@ -84,15 +83,12 @@ public class ModuleManager : MonoBehaviour
         // Random.Range with int bounds excludes the maximum, so every index is valid. An empty
         // list would fail here.
         String key = keysForRandom[UnityEngine.Random.Range(0, keysForRandom.Count)];
-        GameObject g = pool[key];
-	
-        return g;
+        return pool[key];
     }
 
     public GameObject getRoom(Rooms name)
     {
         String key = Enum.GetName(typeof(Rooms), name);
-        GameObject g = pool[key];
-        return g;
+        return pool[key];
     }
 }

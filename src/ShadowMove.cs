@@ -11,7 +11,7 @@ public class ShadowMove : MonoBehaviour {
     public WayPoint current { get; private set; }
 
     public List<WayPoint> path { get; private set; }
-    public Vector3 offset = new Vector3(0, 0, 0);
+    public Vector3 offset = Vector3.zero;
     private float speed =3f;
 
     public PathGraph pathFinder;

@@ -61,7 +61,7 @@ public class SnapZone : MonoBehaviour
 
         //and go back to normal
         pParent.parent = ppParent;
-        transform.parent = parent.transform;
+        transform.parent = parent;
     }
 
     public void setPosition(Vector3 pos)
@@ -79,7 +79,7 @@ public class SnapZone : MonoBehaviour
 
         //and go back to normal
         pParent.parent = ppParent;
-        transform.parent = parent.transform;
+        transform.parent = parent;
     }
 
     public void setForward(Vector3 forw)
@@ -97,7 +97,7 @@ public class SnapZone : MonoBehaviour
 
         //and go back to normal
         pParent.parent = ppParent;
-        transform.parent = parent.transform;
+        transform.parent = parent;
     }
 
     /// <summary>

@@ -254,9 +254,9 @@ namespace Alrato.Grid
 
             GameObject instance = Instantiate(obj) as GameObject;
             gridSizeDivider = new Vector3(30, 30, 30);
-            Vector3 randomPos = new Vector3((float)UnityEngine.Random.Range((int)(-size.x / (2 * gridSizeDivider.x)), (int)(size.x / (2 * gridSizeDivider.x))),
-                (float)UnityEngine.Random.Range((int)(-size.y / (2 * gridSizeDivider.y)), (int)(size.y / (2 * gridSizeDivider.y))),
-                (float)UnityEngine.Random.Range((int)(-size.z / (2 * gridSizeDivider.z)), (int)(size.z / (2 * gridSizeDivider.z))));
+            Vector3 randomPos = new Vector3(UnityEngine.Random.Range((int)(-size.x / (2 * gridSizeDivider.x)), (int)(size.x / (2 * gridSizeDivider.x))),
+                UnityEngine.Random.Range((int)(-size.y / (2 * gridSizeDivider.y)), (int)(size.y / (2 * gridSizeDivider.y))),
+                UnityEngine.Random.Range((int)(-size.z / (2 * gridSizeDivider.z)), (int)(size.z / (2 * gridSizeDivider.z))));
             float randomRot = getRandomRotation();
             instance.transform.position = GridPosToWorldPos(randomPos);
             instance.transform.rotation = Quaternion.Euler(new Vector3(0, randomRot, 0));
@@ -276,9 +276,9 @@ namespace Alrato.Grid
                 {
                     gridSizeDivider = Vector3.one;
                 }
-                randomPos = new Vector3((float)UnityEngine.Random.Range((int)(-size.x / (2 * gridSizeDivider.x)), (int)(size.x / (2 * gridSizeDivider.x))),
-              (float)UnityEngine.Random.Range((int)(-size.y / (2 * gridSizeDivider.y)), (int)(size.y / (2 * gridSizeDivider.y))),
-              (float)UnityEngine.Random.Range((int)(-size.z / (2 * gridSizeDivider.z)), (int)(size.z / (2 * gridSizeDivider.z))));
+                randomPos = new Vector3(UnityEngine.Random.Range((int)(-size.x / (2 * gridSizeDivider.x)), (int)(size.x / (2 * gridSizeDivider.x))),
+              UnityEngine.Random.Range((int)(-size.y / (2 * gridSizeDivider.y)), (int)(size.y / (2 * gridSizeDivider.y))),
+              UnityEngine.Random.Range((int)(-size.z / (2 * gridSizeDivider.z)), (int)(size.z / (2 * gridSizeDivider.z))));
                 randomRot = getRandomRotation();
                 instance.transform.position = GridPosToWorldPos(randomPos);
                 instance.transform.rotation = Quaternion.Euler(new Vector3(0, randomRot, 0));
@@ -488,8 +488,7 @@ namespace Alrato.Grid
 
                         foreach (Collider c in cols)
                         {
-                            Bounds b2 = c.bounds;
-                            if (b2.Intersects(b))
+                            if (c.bounds.Intersects(b))
                             {
                                 return g;
                             }
